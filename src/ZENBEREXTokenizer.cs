@@ -25,11 +25,12 @@ namespace ADNCutter
         }
 
         /// <summary>
-        /// True while unconsumed text remains or the reader can still supply lines.
+        /// True while unconsumed text remains, the reader can still supply lines, or the last token
+        /// was closed by a separator, so that a site at the very end is followed by an empty token.
         /// </summary>
         public bool HasToken()
         {
-            return currentWork.Length != 0 || !isr.EndOfStream;
+            return currentWork.Length != 0 || !isr.EndOfStream || previousToken.eIndexSeparator != -1;
         }
 
         public Token NextToken()
@@ -59,6 +60,12 @@ namespace ADNCutter
 
                 if (minIndex == -1)
                 {
+                    // Stops only after the last line read has been scanned too.
+                    if (isr.EndOfStream)
+                    {
+                        break;
+                    }
+
                     // ReadLine strips the line terminator, so lines are joined with nothing
                     // between them and a separator can match across a line break; positions count
                     // characters without terminators.
@@ -72,7 +79,7 @@ namespace ADNCutter
                     bgwCode.ReportProgress((int)progress, update);
                 }
             }
-            while (minIndex == -1 && !isr.EndOfStream);
+            while (minIndex == -1);
             
             
             // sIndex is one-based; eIndex is the zero-based offset where the token ends, e.g. a
@@ -121,8 +128,8 @@ namespace ADNCutter
             this.update = update;
 
             // The first line is read eagerly, so NextToken starts with a non-empty buffer unless
-            // the file is empty.
-            currentWork = isr.ReadLine();
+            // the file is empty, where ReadLine gives null and the buffer stays empty.
+            currentWork = isr.ReadLine() ?? "";
         }
     }
 
@@ -149,7 +156,7 @@ namespace ADNCutter
 
         public bool HasToken()
         {
-            return currentWork.Length != 0 || !isr.EndOfStream;
+            return currentWork.Length != 0 || !isr.EndOfStream || previousToken.eIndexSeparator != -1;
         }
 
         public TokenRE NextToken()
@@ -182,6 +189,11 @@ namespace ADNCutter
 
                 if (minIndex == -1)
                 {
+                    if (isr.EndOfStream)
+                    {
+                        break;
+                    }
+
                     currentWork += isr.ReadLine();
 
                     long progress = (isr.BaseStream.Position * 100);
@@ -189,7 +201,7 @@ namespace ADNCutter
                     bgwCode.ReportProgress((int)progress, update);
                 }
             }
-            while (minIndex == -1 && !isr.EndOfStream);
+            while (minIndex == -1);
 
 
             newToken.sIndex = curIndex + 1;
@@ -242,7 +254,7 @@ namespace ADNCutter
             this.bgwCode = bgwCode;
             this.update = update;
 
-            currentWork = isr.ReadLine();
+            currentWork = isr.ReadLine() ?? "";
         }
     }
 }
