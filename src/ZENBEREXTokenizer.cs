@@ -7,7 +7,7 @@ namespace ADNCutter
 {
     class ZENBEREXTokenizer
     {
-        StreamReader isr;
+        StreamReader streamReader;
         string currentWork;
         string[] separators;
         int curIndex;
@@ -30,7 +30,7 @@ namespace ADNCutter
         /// </summary>
         public bool HasToken()
         {
-            return currentWork.Length != 0 || !isr.EndOfStream || previousToken.eIndexSeparator != -1;
+            return currentWork.Length != 0 || !streamReader.EndOfStream || previousToken.eIndexSeparator != -1;
         }
 
         public Token NextToken()
@@ -61,7 +61,7 @@ namespace ADNCutter
                 if (minIndex == -1)
                 {
                     // Stops only after the last line read has been scanned too.
-                    if (isr.EndOfStream)
+                    if (streamReader.EndOfStream)
                     {
                         break;
                     }
@@ -69,13 +69,13 @@ namespace ADNCutter
                     // ReadLine strips the line terminator, so lines are joined with nothing
                     // between them and a separator can match across a line break; positions count
                     // characters without terminators.
-                    currentWork += isr.ReadLine();
+                    currentWork += streamReader.ReadLine();
 
                     // Multiply before dividing so the percentage keeps precision, e.g. 512 of 2048
                     // bytes gives 51200 / 2048 = 25. Position is the underlying stream's, which
                     // runs ahead of the reader's buffer.
-                    long progress = (isr.BaseStream.Position * 100);
-                    progress /= isr.BaseStream.Length;
+                    long progress = (streamReader.BaseStream.Position * 100);
+                    progress /= streamReader.BaseStream.Length;
                     bgwCode.ReportProgress((int)progress, update);
                 }
             }
@@ -93,7 +93,7 @@ namespace ADNCutter
 
             // No separator left and input exhausted: the rest of the buffer becomes the last
             // token, closed by separator -1.
-            if (minIndex == -1 && isr.EndOfStream)
+            if (minIndex == -1 && streamReader.EndOfStream)
             {
                 newToken.Item = currentWork;
                 newToken.eIndex = curIndex + currentWork.Length;
@@ -119,7 +119,7 @@ namespace ADNCutter
         public ZENBEREXTokenizer(StreamReader streamReader, string[] separators, BackgroundWorker bgwCode, progressUpdate update)
         {
             curIndex = 0;
-            isr = streamReader;
+            this.streamReader = streamReader;
             this.separators = separators;
             previousToken = new Token();
             previousToken.eIndex = 0;
@@ -129,13 +129,13 @@ namespace ADNCutter
 
             // The first line is read eagerly, so NextToken starts with a non-empty buffer unless
             // the file is empty, where ReadLine gives null and the buffer stays empty.
-            currentWork = isr.ReadLine() ?? "";
+            currentWork = streamReader.ReadLine() ?? "";
         }
     }
 
     class ZENBEREXTokenizerRE
     {
-        StreamReader isr;
+        StreamReader streamReader;
         string currentWork;
         string[] separators;
         int[] groupIndex;
@@ -156,7 +156,7 @@ namespace ADNCutter
 
         public bool HasToken()
         {
-            return currentWork.Length != 0 || !isr.EndOfStream || previousToken.eIndexSeparator != -1;
+            return currentWork.Length != 0 || !streamReader.EndOfStream || previousToken.eIndexSeparator != -1;
         }
 
         public TokenRE NextToken()
@@ -189,15 +189,15 @@ namespace ADNCutter
 
                 if (minIndex == -1)
                 {
-                    if (isr.EndOfStream)
+                    if (streamReader.EndOfStream)
                     {
                         break;
                     }
 
-                    currentWork += isr.ReadLine();
+                    currentWork += streamReader.ReadLine();
 
-                    long progress = (isr.BaseStream.Position * 100);
-                    progress /= isr.BaseStream.Length;
+                    long progress = (streamReader.BaseStream.Position * 100);
+                    progress /= streamReader.BaseStream.Length;
                     bgwCode.ReportProgress((int)progress, update);
                 }
             }
@@ -214,7 +214,7 @@ namespace ADNCutter
 
             newToken.eIndexSeparator = whichIndex;
 
-            if (minIndex == -1 && isr.EndOfStream)
+            if (minIndex == -1 && streamReader.EndOfStream)
             {
                 newToken.Item = currentWork;
                 newToken.eIndex = curIndex + currentWork.Length;
@@ -245,7 +245,7 @@ namespace ADNCutter
         public ZENBEREXTokenizerRE(StreamReader streamReader, string[] separators, int[] groupIndex, BackgroundWorker bgwCode, progressUpdate update)
         {
             curIndex = 0;
-            isr = streamReader;
+            this.streamReader = streamReader;
             this.separators = separators;
             this.groupIndex = groupIndex;
             previousToken = new TokenRE();
@@ -254,7 +254,7 @@ namespace ADNCutter
             this.bgwCode = bgwCode;
             this.update = update;
 
-            currentWork = isr.ReadLine() ?? "";
+            currentWork = streamReader.ReadLine() ?? "";
         }
     }
 }
