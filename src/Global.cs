@@ -13,7 +13,7 @@ namespace ADNCutter
         /// <summary>
         /// Unsigned, so an overhang length can never be negative.
         /// </summary>
-        public System.UInt32 fivePrimerLength;
+        public uint fivePrimerLength;
 
         public string beforeTheCut;
 
@@ -23,7 +23,7 @@ namespace ADNCutter
 
         public string endCut;
 
-        public System.UInt32 threePrimerLength;
+        public uint threePrimerLength;
 
         public bool toVisualize;
     }
